@@ -24,7 +24,7 @@ public class KNmPlsieTests
     }
 
     [Fact]
-    public void ProgramLogin_SinServidor_DevuelveCeroConElError()
+    public void ProgramLogin_SinServidor_DevuelveUnoConElError()
     {
         TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
         libre.Start();
@@ -32,7 +32,7 @@ public class KNmPlsieTests
         libre.Stop();
         KNmPlsie servidor = new KNmPlsie();
         servidor.Set_Appserver("localhost", puerto.ToString());
-        Assert.Equal(0, servidor.ProgramLogin(new object[] { "admin", "clave" }, out _, out string error));
+        Assert.Equal(1, servidor.ProgramLogin(new object[] { "admin", "clave" }, out _, out string error));
         Assert.Contains("Could not connect", error);
     }
 
@@ -121,6 +121,8 @@ public class KNmPlsieTests
         object parametros = "";
         servidor.AS_GetRecords("Inactivos", -1, out int cuantos, 0, "", ref parametros, ref owner);
         Assert.Equal(1, cuantos);
+        Assert.Equal(1, otra.Procesar(new object[] { 1 }, out _, out string texto));
+        Assert.NotEmpty(texto);
         COMException error = Assert.Throws<COMException>(() => otra.Generic(new object[] { 1 }, out _));
         Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", error.Message);
     }

@@ -271,13 +271,13 @@ namespace KNmPlsieBD
             {
                 p_data_out = 0;
                 p_txtError = exception2.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exception3)
             {
                 p_data_out = 0;
                 p_txtError = exception3.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exception4)
             {
@@ -495,13 +495,13 @@ namespace KNmPlsieBD
             {
                 pDataOut = 0;
                 pStError = exception2.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exception3)
             {
                 pDataOut = 0;
                 pStError = exception3.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exception4)
             {
