@@ -6,7 +6,7 @@ namespace KNmPlsieBD
     [ComVisible(true), Guid("5320434F-C03E-4DCB-AF83-1C3FE5C30B45")]
     public interface IKNmPlsie
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

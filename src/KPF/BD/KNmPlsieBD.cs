@@ -16,8 +16,8 @@ namespace KNmPlsieBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_Servidor = null;
+        private string g_Puerto = null;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmPlsie()
@@ -236,7 +236,7 @@ namespace KNmPlsieBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, g_valueB);
+            this.Set_Appserver(this.g_Servidor, this.g_Puerto);
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
@@ -245,11 +245,11 @@ namespace KNmPlsieBD
 
         #region IKNmPlsie Members
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            this.g_Servidor = pStServidor;
+            this.g_Puerto = pStPuerto;
+            this.com = new ServiceWrapper<IAppServerService>(pStServidor, pStPuerto).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
