@@ -77,7 +77,7 @@ namespace KNmPlsieBD
             {
                 Params = "";
             }
-            object[] objArray = (Params is object[]) && !(Params is DBNull) ? ((object[])Params) : new object[] { Params };
+            object[] objArray = Params is object[] ? (object[])Params : new object[] { Params };
             try
             {
                 object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
@@ -392,9 +392,7 @@ namespace KNmPlsieBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIN;
-                int num = this.com.GenerarRMT(objArray);
-                return num;
+                return this.com.GenerarRMT((object[]) pDataIN);
             }
             catch (FaultException exception)
             {
@@ -418,8 +416,7 @@ namespace KNmPlsieBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIN;
-                this.com.AsignaEmpresa(objArray);
+                this.com.AsignaEmpresa((object[]) pDataIN);
             }
             catch (FaultException exception)
             {
@@ -593,7 +590,7 @@ namespace KNmPlsieBD
                 }
                 else
                 {
-                    ((ICommunicationObject)((IClientChannel)this.com)).Close();
+                    ((IClientChannel)this.com).Close();
                 }
             }
         }
